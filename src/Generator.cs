@@ -231,6 +231,9 @@ public class Generator : MonoBehaviour
         // A second pass shifts by the scaled tiles' bounding-box centre.
         TileContainer.transform.position -= new Vector3(FindCenterPoint(Tiles).x, (FindCenterPoint(Tiles).y - zoomCompensation), 0);
 
+        foreach (GameObject tile in Tiles)
+            tile.GetComponent<Tile>().originalPosition = tile.transform.position;
+
 
 
     }
