@@ -78,8 +78,7 @@ namespace UnityEngine
 
         static float Degrees(double radians)
         {
-            float d = (float)(radians * 180 / System.Math.PI);
-            return d < 0 ? d + 360 : d;
+            return ((float)(radians * 180 / System.Math.PI) + 360) % 360;
         }
     }
 
