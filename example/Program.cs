@@ -252,16 +252,17 @@ public static class Program
         }
     }
 
-    // A tile: its spot, turn, and each side's colour (capital: link shown; -: no half).
+    // A tile: its spot, turn, each side's colour (capital: link shown; -: no half), numbers shown.
     static string Describe(GameObject tile)
     {
         Transform t = tile.transform;
         string sides = string.Concat(tile.GetComponent<Tile>().slots.Select(s => s.childCount < 2 ? "-"
             : s.GetChild(0).GetComponent<SpriteRenderer>().enabled ? s.GetChild(1).gameObject.name.Substring(0, 1)
             : s.GetChild(1).gameObject.name.Substring(0, 1).ToLower()));
+        bool numbers = tile.GetComponent<Tile>().slots.Any(s => s.childCount > 1 && s.GetChild(1).GetComponent<Shape>().number.enabled);
         bool locked = !tile.GetComponent<BoxCollider2D>().enabled;
         bool selected = GameController.instance != null && GameController.instance.activeTile == tile;
-        return string.Format("tile {0} at {1:0.00} {2:0.00} rot {3:0} sides {4}{5}{6}", tile.name, t.position.x, t.position.y,
-            System.Math.Round(t.rotation.eulerAngles.z) % 360, sides, locked ? " locked" : "", selected ? " selected" : "");
+        return string.Format("tile {0} at {1:0.00} {2:0.00} rot {3:0} sides {4}{5}{6}{7}", tile.name, t.position.x, t.position.y,
+            System.Math.Round(t.rotation.eulerAngles.z) % 360, sides, numbers ? " numbers" : "", locked ? " locked" : "", selected ? " selected" : "");
     }
 }
