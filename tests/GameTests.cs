@@ -23,7 +23,6 @@ public class GameTests
 
     void Start(System.Action save = null)
     {
-        Host.Clear();
         PlayerPrefs.DeleteAll();
         save?.Invoke();
         Launch(Program.BuildGame);
@@ -428,7 +427,6 @@ public class GameTests
 
     Generator StartBuilder()
     {
-        Host.Clear();
         Launch(Program.BuildGenerator);
         return Object.FindObjectOfType<Generator>();
     }
