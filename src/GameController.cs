@@ -204,7 +204,7 @@ public class GameController : MonoBehaviour
 
     void Update()
     {
-		if (Input.GetMouseButton(0))		//check if LMB is pressed
+		if (Input.GetMouseButtonDown(0))		//check if LMB is pressed
 		{
 			Vector3 mousePos2D = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			RaycastHit hit;

@@ -203,9 +203,12 @@ public class GameTests
 
         Run("call GameController RestartLevel");
         Select();
+        Host.SetMouse(new Vector3(9, 9, 0), true);
+        Run("wait 20", "click 9 9");
         Place();
         Check();
         Assert.True(Won);
+        Assert.True(controller.starImageArray[2].enabled);
     }
 
     [Fact]

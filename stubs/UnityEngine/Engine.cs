@@ -20,6 +20,7 @@ namespace UnityEngine
         internal static bool held, wasHeld, down, up;
 
         public static bool GetMouseButton(int button) => held;
+        public static bool GetMouseButtonDown(int button) => down;
         public static bool GetMouseButtonUp(int button) => up;
     }
 
