@@ -278,8 +278,6 @@ public class GameController : MonoBehaviour
                     }
                 }
 
-                // This branch does not check complete, so repeated checks can start LevelComplete
-                // more than once.
                 if (!chck)
                 {
                     yield return new WaitForSeconds(delay);
@@ -396,6 +394,11 @@ public class GameController : MonoBehaviour
     /// </summary>
     public IEnumerator LevelComplete()		//level complete method, carried out after the win condition is met
     {
+        // Overlapping checks can each find the board won; only the first completes it.
+        if (complete)
+            yield break;
+        complete = true;
+
         int isFirstTime = PlayerPrefManager.getFirstTimeCount();
 
         // tutorial completed for the first time - animate to tutorial 2 step
@@ -444,8 +447,7 @@ public class GameController : MonoBehaviour
 
             refreshLevelMap();
 
-            // The level prefab is destroyed before complete is set, so tile input on this level
-            // stops.
+            // The level prefab is destroyed, so tile input on this level stops.
             Destroy(currentLevelPrefab);
             complete = true;
         }

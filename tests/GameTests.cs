@@ -286,13 +286,22 @@ public class GameTests
     [Fact]
     public void ModeTwoIsWonWhenEveryLinkShows()
     {
-        Start(Returning);
+        Start(() =>
+        {
+            Returning();
+            PlayerPrefManager.setExtraHintCount(1);
+        });
         Open("mode2", 1);
         Select();
         Place();
+        Tiles[0].transform.Rotate(Vector3.back, 90);
+        // The hint's check and a tap while it waits both find the board won: it is completed once.
+        Run("call GameController useHint", "wait 61");
         Check();
+        Run("wait 60");
         Assert.True(Won);
         Assert.Equal(1, Count("Mode mode2 / Level 0"));
+        Assert.Equal(1, Count("Complete Game"));
     }
 
     [Fact]
