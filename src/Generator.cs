@@ -140,7 +140,7 @@ public class Generator : MonoBehaviour
             for (int i = 0; i < 4; i++)
             {
 
-                // Slots holds four entries per tile only when no side is skipped; the count*4-3
+                // Slots holds four entries per tile, an empty one for a skipped side; the count*4-3
                 // and (count-width+1)*4-2 indexes rely on that layout.
                 Transform slot = obj.GetComponent<Tile>().slots[i];
 
@@ -172,13 +172,17 @@ public class Generator : MonoBehaviour
                 }
 
 
-                // In maze mode a side with no matching element stays empty; that leaves Slots
-                // shorter and shifts later indexes.
+                // In maze mode a side with no matching element stays empty; otherwise it takes a
+                // random half.
                 if (isMazeMode && go == null)
                 {
                     Debug.Log(" do nothing trigger.");
+                    Slots.Add(new FullSlot());
 					continue;
                 }
+
+                if (go == null)
+                    go = halfs[Random.Range(0, halfs.Count)];
 
                 //Instantiate a new object in this slot, with the slot's rotation
                 GameObject insidePartOfShape = Instantiate(go, slot.position, slot.rotation);

@@ -455,21 +455,34 @@ public class GameTests
     [Fact]
     public void GeneratedBoardIsCentredAndTouchingHalvesMatch()
     {
-        StartBuilder();
+        Generator generator = StartBuilder();
         Run("type Width 4", "call Generator Generate");
-        Transform[] halves = Tiles.SelectMany(t => t.slots).Select(s => s.GetChild(1)).ToArray();
-        int touching = 0;
-        foreach (Transform a in halves)
-            foreach (Transform b in halves.Where(b => b.parent.parent != a.parent.parent && b.position == a.position))
-            {
-                touching++;
-                Assert.Equal(a.gameObject.name, b.gameObject.name);
-                Assert.Equal(a.GetComponent<SpriteRenderer>().color, b.GetComponent<SpriteRenderer>().color);
-            }
-        Assert.Equal(2 * 17, touching);
+        int Touching()
+        {
+            Transform[] halves = Tiles.SelectMany(t => t.slots).Where(s => s.childCount > 1).Select(s => s.GetChild(1)).ToArray();
+            int touching = 0;
+            foreach (Transform a in halves)
+                foreach (Transform b in halves.Where(b => b.parent.parent != a.parent.parent && b.position == a.position))
+                {
+                    touching++;
+                    Assert.Equal(a.gameObject.name, b.gameObject.name);
+                    Assert.Equal(a.GetComponent<SpriteRenderer>().color, b.GetComponent<SpriteRenderer>().color);
+                }
+            return touching;
+        }
+        Assert.Equal(2 * 17, Touching());
         Assert.Equal(0, Tiles.Min(t => t.transform.position.x) + Tiles.Max(t => t.transform.position.x), 3);
         Assert.Equal(1, Tiles.Min(t => t.transform.position.y) + Tiles.Max(t => t.transform.position.y), 3);
         Assert.All(Tiles, t => Assert.True(t.originalPosition == t.transform.position));
+
+        // No element is named after red: in maze mode the sides facing red stay empty, else they take any half.
+        generator.TileElementList[0].name = "Crimson";
+        Run("call Generator Generate");
+        Assert.Contains(Tiles.SelectMany(t => t.slots), s => s.childCount < 2);
+        Touching();
+        generator.isMazeMode = false;
+        Run("call Generator Generate");
+        Assert.All(Tiles.SelectMany(t => t.slots), s => Assert.Equal(2, s.childCount));
     }
 
     [Fact]
