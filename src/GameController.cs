@@ -685,6 +685,7 @@ public class GameController : MonoBehaviour
             // instantiating.
             if (currentLevelIndex == levelArray.Length)
             {
+                levelCompleted = false;
                 MenuController.instance.gotoLevelsAfterGameOver();
                 return;
             }
