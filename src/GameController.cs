@@ -371,15 +371,14 @@ public class GameController : MonoBehaviour
     {
         int count = lastScore;
 
-        // Steps by a tenth of the target, so a target under 10 gives a step of 0 and the loop
-        // never ends; a target of 0 also never ends.
+        // Steps by a tenth of the target, and by at least 1.
         while (count <= ScoreToUpdate + lastScore)
         {
             scoreText.text = count.ToString();
 
             yield return new WaitForSeconds(0.001f);
 
-            count += ScoreToUpdate / 10;
+            count += Mathf.Max(1, ScoreToUpdate / 10);
         }
     }
 

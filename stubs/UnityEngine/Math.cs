@@ -103,6 +103,8 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Infinity = float.PositiveInfinity;
+
+        public static int Max(int a, int b) => System.Math.Max(a, b);
     }
 
     public static class Random
