@@ -19,7 +19,6 @@ namespace UnityEngine
         public static Vector3 mousePosition;
         internal static bool held, wasHeld, down, up;
 
-        public static bool GetMouseButton(int button) => held;
         public static bool GetMouseButtonDown(int button) => down;
         public static bool GetMouseButtonUp(int button) => up;
     }
