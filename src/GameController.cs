@@ -159,9 +159,9 @@ public class GameController : MonoBehaviour
         links = new List<SpriteRenderer>();		//list will contain all the lateral spriterenderers used in the win condition
 
         Halves = new List<BoxCollider2D>();
-        BoxCollider2D[] go2 = FindObjectsOfType(typeof(BoxCollider2D)) as BoxCollider2D[];		//contains all the boxcollider2Ds in the scene
+        BoxCollider2D[] colliders = FindObjectsOfType(typeof(BoxCollider2D)) as BoxCollider2D[];		//contains all the boxcollider2Ds in the scene
 
-        foreach (BoxCollider2D obj in go2)
+        foreach (BoxCollider2D obj in colliders)
         {
             // Only colliders on layer 9 count as shape halves; each one's sibling at child 0 is
             // the link sprite used by the mode-2 win check.
@@ -264,7 +264,7 @@ public class GameController : MonoBehaviour
             {
                 // Outside mode1 the win rule is that every link sprite on a non-island tile is
                 // enabled; island tiles are ignored.
-                bool chck = false;
+                bool linkMissing = false;
 
                 for (int i = 0; i < links.Count; i++)
                 {
@@ -274,11 +274,11 @@ public class GameController : MonoBehaviour
                     }
                     if (links[i].enabled != true)
                     {
-                        chck = true;
+                        linkMissing = true;
                     }
                 }
 
-                if (!chck)
+                if (!linkMissing)
                 {
                     yield return new WaitForSeconds(delay);
 
@@ -398,10 +398,10 @@ public class GameController : MonoBehaviour
             yield break;
         complete = true;
 
-        int isFirstTime = PlayerPrefManager.getFirstTimeCount();
+        int firstTimeCount = PlayerPrefManager.getFirstTimeCount();
 
         // tutorial completed for the first time - animate to tutorial 2 step
-        if (isFirstTime == -2)
+        if (firstTimeCount == -2)
         {
             PlayerPrefManager.setFirstTimeCount(-1);
             currentLevelPrefab.GetComponent<TutorialPanel>().tutorialButton.GetComponent<BoxCollider2D>().enabled = false;
@@ -412,7 +412,7 @@ public class GameController : MonoBehaviour
             GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, "Tutorial", "Tut_1", "Tut_1", 0);
         }
         // tutorial completed for the first time - animate to back to main tutorial screen
-        else if (isFirstTime == -1)
+        else if (firstTimeCount == -1)
         {
             PlayerPrefManager.setFirstTimeCount(0);
             complete = true;
@@ -514,7 +514,7 @@ public class GameController : MonoBehaviour
 
         hintButton.interactable = false;
 
-        GameObject tileTempObj = null;
+        GameObject wrongTile = null;
 
         //loop looking for tiles with bad rotations or bad positions
 
@@ -524,18 +524,18 @@ public class GameController : MonoBehaviour
             // that gets fixed.
             if (Tiles[i].GetComponent<Tile>().originalPosition != Tiles[i].transform.position || Tiles[i].transform.rotation != Quaternion.identity)
             {
-                tileTempObj = Tiles[i];
+                wrongTile = Tiles[i];
                 break;
             }
         }
 
-        if (tileTempObj == null) {
+        if (wrongTile == null) {
             // all tiles are in place. Level is done.
             hintButton.interactable = true;
             return;
         }
 
-        ang = tileTempObj.transform.rotation.eulerAngles.z;
+        ang = wrongTile.transform.rotation.eulerAngles.z;
 
         GameObject destinationTile = null;
 
@@ -544,7 +544,7 @@ public class GameController : MonoBehaviour
         {
             // Finds the tile now sitting on the target's original position so the two can be
             // swapped; the target itself is found when only its rotation is wrong.
-            if (Tiles[i].GetComponent<Tile>().transform.position == tileTempObj.transform.GetComponent<Tile>().originalPosition)
+            if (Tiles[i].GetComponent<Tile>().transform.position == wrongTile.transform.GetComponent<Tile>().originalPosition)
             {
                 destinationTile = Tiles[i];
                 break;
@@ -557,22 +557,22 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        tileTempObj.GetComponent<Tile>().hideLinkAllSprites();
+        wrongTile.GetComponent<Tile>().hideLinkAllSprites();
         destinationTile.GetComponent<Tile>().hideLinkAllSprites();
 
-        if (tileTempObj.transform.position == destinationTile.transform.position) {
-            tileTempObj.GetComponent<Tile>().RotateHintTile(ang);
+        if (wrongTile.transform.position == destinationTile.transform.position) {
+            wrongTile.GetComponent<Tile>().RotateHintTile(ang);
         } else {
-            tileTempObj.GetComponent<Tile>().ReplaceTiles(destinationTile);
+            wrongTile.GetComponent<Tile>().ReplaceTiles(destinationTile);
         }
 
         // The tile's transform is reset and its inner shapes are rotated by the old angle to keep
         // their world orientation.
-        tileTempObj.transform.rotation = Quaternion.identity;
+        wrongTile.transform.rotation = Quaternion.identity;
 
-        for (int i = 0; i < tileTempObj.transform.childCount; i++)
+        for (int i = 0; i < wrongTile.transform.childCount; i++)
         {
-            tileTempObj.transform.GetChild(i).GetChild(1).GetChild(0).transform.Rotate(new Vector3(0, 0, ang));
+            wrongTile.transform.GetChild(i).GetChild(1).GetChild(0).transform.Rotate(new Vector3(0, 0, ang));
         }
 
         extraHintsCount--;
@@ -583,8 +583,8 @@ public class GameController : MonoBehaviour
         // first.
         StartCoroutine(instance.checkTiles(1.0f));
 
-        tileTempObj.transform.GetComponent<SpriteRenderer>().enabled = false;
-        tileTempObj.transform.GetComponent<BoxCollider2D>().enabled = false;
+        wrongTile.transform.GetComponent<SpriteRenderer>().enabled = false;
+        wrongTile.transform.GetComponent<BoxCollider2D>().enabled = false;
     }
 
     public void Shuffle() //tiles shuffle method
