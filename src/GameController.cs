@@ -168,15 +168,15 @@ public class GameController : MonoBehaviour
             if (obj.gameObject.layer == 9)
             {
                 Halves.Add(obj);
-                links.Add(obj.transform.parent.transform.GetChild(0).GetComponent<SpriteRenderer>());
+                links.Add(obj.transform.parent.GetChild(0).GetComponent<SpriteRenderer>());
 
                 if (numbersToggle)
                 {
-                    obj.transform.parent.transform.GetChild(1).GetComponent<Shape>().number.enabled = true;
+                    obj.transform.parent.GetChild(1).GetComponent<Shape>().number.enabled = true;
                 }
                 else
                 {
-                    obj.transform.parent.transform.GetChild(1).GetComponent<Shape>().number.enabled = false;
+                    obj.transform.parent.GetChild(1).GetComponent<Shape>().number.enabled = false;
                 }
             }
         }
@@ -467,8 +467,7 @@ public class GameController : MonoBehaviour
             return;
         }
         DestroyImmediate(currentLevelPrefab);
-        GameObject obj = Instantiate(levelArray[currentLevelIndex]);
-        currentLevelPrefab = obj;
+        currentLevelPrefab = Instantiate(levelArray[currentLevelIndex]);
 
         setupTiles();
         movesCount = Tiles.Count * 4;
@@ -544,7 +543,7 @@ public class GameController : MonoBehaviour
         {
             // Finds the tile now sitting on the target's original position so the two can be
             // swapped; the target itself is found when only its rotation is wrong.
-            if (Tiles[i].GetComponent<Tile>().transform.position == wrongTile.transform.GetComponent<Tile>().originalPosition)
+            if (Tiles[i].transform.position == wrongTile.GetComponent<Tile>().originalPosition)
             {
                 destinationTile = Tiles[i];
                 break;
@@ -572,7 +571,7 @@ public class GameController : MonoBehaviour
 
         for (int i = 0; i < wrongTile.transform.childCount; i++)
         {
-            wrongTile.transform.GetChild(i).GetChild(1).GetChild(0).transform.Rotate(new Vector3(0, 0, ang));
+            wrongTile.transform.GetChild(i).GetChild(1).GetChild(0).Rotate(new Vector3(0, 0, ang));
         }
 
         extraHintsCount--;
@@ -583,8 +582,8 @@ public class GameController : MonoBehaviour
         // first.
         StartCoroutine(instance.checkTiles(1.0f));
 
-        wrongTile.transform.GetComponent<SpriteRenderer>().enabled = false;
-        wrongTile.transform.GetComponent<BoxCollider2D>().enabled = false;
+        wrongTile.GetComponent<SpriteRenderer>().enabled = false;
+        wrongTile.GetComponent<BoxCollider2D>().enabled = false;
     }
 
     public void Shuffle() //tiles shuffle method
@@ -689,8 +688,7 @@ public class GameController : MonoBehaviour
                 return;
             }
 
-            GameObject obj = Instantiate(levelArray[currentLevelIndex]);
-            currentLevelPrefab = obj;
+            currentLevelPrefab = Instantiate(levelArray[currentLevelIndex]);
 
             setupTiles();
 
@@ -713,8 +711,7 @@ public class GameController : MonoBehaviour
         if (previousLevelIndex >= 0) {
             DestroyImmediate(currentLevelPrefab);
 
-            GameObject obj = Instantiate(levelArray[previousLevelIndex]);
-            currentLevelPrefab = obj;
+            currentLevelPrefab = Instantiate(levelArray[previousLevelIndex]);
 
             currentLevelIndex = previousLevelIndex;
             setupTiles();

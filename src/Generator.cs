@@ -190,22 +190,22 @@ public class Generator : MonoBehaviour
                 //Rotate it to match the corresponding wall
                 if (i == 1)
                 {
-                    insidePartOfShape.transform.GetChild(0).transform.Rotate(new Vector3(0, 0, 90));
+                    insidePartOfShape.transform.GetChild(0).Rotate(new Vector3(0, 0, 90));
                 }
                 else if (i == 2)
                 {
-                    insidePartOfShape.transform.GetChild(0).transform.Rotate(new Vector3(0, 0, 180));
+                    insidePartOfShape.transform.GetChild(0).Rotate(new Vector3(0, 0, 180));
                 }
                 else if (i == 3)
                 {
-                    insidePartOfShape.transform.GetChild(0).transform.Rotate(new Vector3(0, 0, 270));
+                    insidePartOfShape.transform.GetChild(0).Rotate(new Vector3(0, 0, 270));
                 }
 
                 insidePartOfShape.name = go.name;
                 insidePartOfShape.transform.parent = slot;
 				
                 // The colour is taken from the half's tag, and findMatch searches by it.
-                Slots.Add(new FullSlot() { name = insidePartOfShape.gameObject.name, color = insidePartOfShape.gameObject.tag });
+                Slots.Add(new FullSlot() { name = insidePartOfShape.name, color = insidePartOfShape.tag });
             }
 
             count++;
@@ -217,7 +217,7 @@ public class Generator : MonoBehaviour
 		float zoomCompensation = 0.5f;
 		
         //put all the tiles in their center position
-		TileContainer.transform.position = new Vector3(-((float)width - 1) * delta / 2.0f, ((float)height - 1) * delta / 2.0f + zoomCompensation, 0);
+		TileContainer.transform.position = new Vector3(-(width - 1) * delta / 2.0f, (height - 1) * delta / 2.0f + zoomCompensation, 0);
 		
 		
 		
@@ -313,7 +313,7 @@ public class Generator : MonoBehaviour
 				for (int k = 0; k < Tiles[i].transform.childCount; k++)
 				{
 					// Inner shapes turn by the same amount as their tile, 90 per step.
-					Tiles[i].transform.GetChild(k).GetChild(1).GetChild(0).transform.Rotate(new Vector3(0, 0, 90 * rnd));	//rotation each half of the partial shapes
+					Tiles[i].transform.GetChild(k).GetChild(1).GetChild(0).Rotate(new Vector3(0, 0, 90 * rnd));	//rotation each half of the partial shapes
 				}
 			}
 		}

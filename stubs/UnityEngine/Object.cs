@@ -124,7 +124,6 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
 
         public void SetActive(bool value)
         {
