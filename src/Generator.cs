@@ -262,16 +262,16 @@ public class Generator : MonoBehaviour
 
 
     /// <summary>
-    /// Matches only by element name; the part argument is not used. When several elements share a
-    /// name, the last one wins; none gives null.
+    /// Matches the colour against element names only; the part argument is not used. When several
+    /// elements share a name, the last one wins; none gives null.
     /// </summary>
-    public GameObject findMatch(string part, string name)	//find match method. Finds a game object inside the halfs list that matches the criteria of name parameter (the slots of Slot arrays are filled checking the name parameter)
+    public GameObject findMatch(string part, string color)	//find match method. Finds a game object inside the halfs list that matches the criteria of color parameter (the slots of Slot arrays are filled checking the color parameter)
     {
         GameObject go = null;
 
         foreach (TileElement obj in TileElementList)
         {
-            if (obj.name == name)
+            if (obj.name == color)
             {
                 go = obj.shape;
                 obj.occuranceCount++;
